@@ -23,7 +23,7 @@ class Program
         Dictionary<string, string> sostituzioni = LeggiCsv(csvFilePath);
 
         // Iterare su tutti i file .cve nella cartella di input
-        string[] filesCve = Directory.GetFiles(inputFolderPath, "*.cve");
+        string[] filesCve = Directory.GetFiles(inputFolderPath, "*.cve", new EnumerationOptions { MatchCasing = MatchCasing.CaseInsensitive, AttributesToSkip = 0 });
         
         foreach (string file in filesCve)
         {
@@ -32,9 +32,9 @@ class Program
 
             string contenuto = File.ReadAllText(file);
 
-            // Non-greedy match without Singleline: each quoted span ends at the next quote on the
-            // same line, and escaped quotes inside a literal are not treated specially.
-            MatchCollection matches = Regex.Matches(contenuto, "\"(.*?)\"");
+            // Non-greedy match without Singleline: each quoted span ends at the next unescaped quote
+            // on the same line; a backslash escape (\" or \\) does not end it.
+            MatchCollection matches = Regex.Matches(contenuto, "\"((?:\\\\.|[^\\\\\n])*?)\"");
             Dictionary<string, string> placeholders = new Dictionary<string, string>();
 
             foreach (Match match in matches)

@@ -44,10 +44,12 @@ public class ProgramTests
     {
         string processed = Esegui("count,conteggio\ntotal,totale\n", new Dictionary<string, byte[]>
         {
-            ["A.cve"] = Testo("int total = count + 1;\nint counter = 0;\nprintf(\"count %d\\n\", total);\n")
+            ["A.cve"] = Testo("int total = count + 1;\nint counter = 0;\nprintf(\"count %d\\n\", total);\n"
+                + "printf(\"say \\\"the count\\\" now\\n\", count);\nchar *p = \"C:\\\\\"; int count;\n")
         });
 
-        Assert.Equal("int totale = conteggio + 1;\nint counter = 0;\nprintf(\"count %d\\n\", totale);\n",
+        Assert.Equal("int totale = conteggio + 1;\nint counter = 0;\nprintf(\"count %d\\n\", totale);\n"
+            + "printf(\"say \\\"the count\\\" now\\n\", conteggio);\nchar *p = \"C:\\\\\"; int conteggio;\n",
             File.ReadAllText(Path.Combine(processed, "A.c")));
     }
 
@@ -58,10 +60,11 @@ public class ProgramTests
         string processed = Esegui("count,conteggio\n", new Dictionary<string, byte[]>
         {
             ["A.cve"] = Testo("int count;\n"),
+            ["B.CVE"] = Testo("int count;\n"),
             ["dati.bin"] = dati
         });
 
-        Assert.Equal(new[] { "A.c", "dati.bin" },
+        Assert.Equal(new[] { "A.c", "B.c", "dati.bin" },
             Directory.GetFiles(processed).Select(Path.GetFileName).OrderBy(n => n, StringComparer.Ordinal));
         Assert.Equal(dati, File.ReadAllBytes(Path.Combine(processed, "dati.bin")));
     }
