@@ -21,13 +21,11 @@ public class ProgramTests
         var avvio = new ProcessStartInfo("dotnet", "\"" + Path.Combine(AppContext.BaseDirectory, "Program.dll") + "\"")
         {
             WorkingDirectory = cartella,
-            RedirectStandardOutput = true,
             RedirectStandardError = true
         };
         using (Process processo = Process.Start(avvio))
         {
             string errori = processo.StandardError.ReadToEnd();
-            processo.StandardOutput.ReadToEnd();
             processo.WaitForExit();
             Assert.True(processo.ExitCode == 0, errori);
         }
