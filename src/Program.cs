@@ -33,8 +33,9 @@ class Program
             string contenuto = File.ReadAllText(file);
 
             // Non-greedy match without Singleline: each quoted span ends at the next unescaped quote
-            // on the same line; a backslash escape (\" or \\) does not end it.
-            MatchCollection matches = Regex.Matches(contenuto, "\"((?:\\\\.|[^\\\\\n])*?)\"");
+            // on the same line; a backslash escape (\" or \\) does not end it. A character literal
+            // such as '"' is matched first, so its quote does not open a string.
+            MatchCollection matches = Regex.Matches(contenuto, "'(?:\\\\.|[^\\\\\n])'|\"((?:\\\\.|[^\\\\\n])*?)\"");
             Dictionary<string, string> placeholders = new Dictionary<string, string>();
 
             foreach (Match match in matches)
@@ -54,12 +55,14 @@ class Program
                 // syntax; a key starting or ending with a non-word character weakens the \b
                 // boundary.
                 string pattern = @"\b" + sostituzione.Key + @"\b"; // Aggiungere \b per impostare il limite della parola
-                // Pairs apply in dictionary order, so a replacement value that matches a later key
-                // is replaced again.
-                contenuto = Regex.Replace(contenuto, pattern, sostituzione.Value);
+                // Each word becomes a placeholder, restored below with the literals, so a replacement
+                // value that matches a later key is not replaced again.
+                string uniquePlaceholder = $"__PLACEHOLDER_{placeholders.Count}__";
+                placeholders[uniquePlaceholder] = sostituzione.Value;
+                contenuto = Regex.Replace(contenuto, pattern, uniquePlaceholder);
             }
 
-            // Ripristinare le parti di contenuto racchiuse tra doppie virgolette
+            // Ripristinare le parti di contenuto racchiuse tra virgolette e inserire le sostituzioni
             foreach (var placeholder in placeholders)
             {
                 // Placeholder names are word characters, so a CSV key such as PLACEHOLDER would

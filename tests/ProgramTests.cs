@@ -43,11 +43,13 @@ public class ProgramTests
         string processed = Esegui("count,conteggio\ntotal,totale\n", new Dictionary<string, byte[]>
         {
             ["A.cve"] = Testo("int total = count + 1;\nint counter = 0;\nprintf(\"count %d\\n\", total);\n"
-                + "printf(\"say \\\"the count\\\" now\\n\", count);\nchar *p = \"C:\\\\\"; int count;\n")
+                + "printf(\"say \\\"the count\\\" now\\n\", count);\nchar *p = \"C:\\\\\"; int count;\n"
+                + "if (c == '\"') printf(\"the count\");\n")
         });
 
         Assert.Equal("int totale = conteggio + 1;\nint counter = 0;\nprintf(\"count %d\\n\", totale);\n"
-            + "printf(\"say \\\"the count\\\" now\\n\", conteggio);\nchar *p = \"C:\\\\\"; int conteggio;\n",
+            + "printf(\"say \\\"the count\\\" now\\n\", conteggio);\nchar *p = \"C:\\\\\"; int conteggio;\n"
+            + "if (c == '\"') printf(\"the count\");\n",
             File.ReadAllText(Path.Combine(processed, "A.c")));
     }
 
